@@ -156,7 +156,7 @@ namespace Agilent.Dalvinor.MfgTools.PsgUtils
         public static void DownloadDefaultArray(IPsgAdjustment dut, string readFileLocation, string calArrayName)
         {
             FileStream inFileStream = new FileStream(readFileLocation, FileMode.Open, FileAccess.Read);
-            StreamReader inFileStreamReader = new StreamReader(inFileStream);
+            using StreamReader inFileStreamReader = new StreamReader(inFileStream);
 
             List<double> calArray = new List<double>();
             string readLine;
@@ -184,7 +184,7 @@ namespace Agilent.Dalvinor.MfgTools.PsgUtils
         public static void DownloadCsvArrayIndexRange(IPsgAdjustment dut, string readFileLocation, string calArrayName, int startIndex, int stopIndex)
         {
             FileStream inFileStream = new FileStream(readFileLocation, FileMode.Open, FileAccess.Read);
-            StreamReader inFileStreamReader = new StreamReader(inFileStream);
+            using StreamReader inFileStreamReader = new StreamReader(inFileStream);
 
             List<double> calArray = new List<double>();
             string readLine;
