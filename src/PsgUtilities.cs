@@ -163,10 +163,10 @@ namespace Agilent.Dalvinor.MfgTools.PsgUtils
             do
             {
                 readLine = inFileStreamReader.ReadLine();
-                string[] portsEnabled =  readLine.Split(',');
+                string[] fields =  readLine.Split(',');
                 // Invariant culture means "1.5" parses the same on any machine locale, and a
                 // decimal comma would be taken as a field separator anyway.
-                calArray.Add(Convert.ToDouble(portsEnabled[0],System.Globalization.CultureInfo.InvariantCulture));
+                calArray.Add(Convert.ToDouble(fields[0],System.Globalization.CultureInfo.InvariantCulture));
             }
             while (!inFileStreamReader.EndOfStream);
             inFileStreamReader.Close();
@@ -191,8 +191,8 @@ namespace Agilent.Dalvinor.MfgTools.PsgUtils
             do
             {
                 readLine = inFileStreamReader.ReadLine();
-                string[] portsEnabled = readLine.Split(',');
-                calArray.Add(Convert.ToDouble(portsEnabled[0], System.Globalization.CultureInfo.InvariantCulture));
+                string[] fields = readLine.Split(',');
+                calArray.Add(Convert.ToDouble(fields[0], System.Globalization.CultureInfo.InvariantCulture));
             }
             while (!inFileStreamReader.EndOfStream);
             inFileStreamReader.Close();
